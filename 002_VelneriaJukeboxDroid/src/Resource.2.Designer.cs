@@ -1,0 +1,12 @@
+namespace Velneria.Jukebox.Droid {
+    public partial class Resource {
+        public partial class Style {
+            static Style() {
+                Android.Runtime.ResourceIdManager.UpdateIdValues();
+            }
+
+            private Style() {
+            }
+        }
+    }
+}
