@@ -8,7 +8,7 @@ namespace Velneria.Jukebox.Extensions
         /// <summary>
         /// Builds a new, unsaved item tagged with playlistName from the track's metadata.
         /// </summary>
-        public static PlaylistItem FromTrackViewModel(TrackViewModel track, string playlistName)
+        public static PlaylistItem FromTrackViewModel(this TrackViewModel track, string playlistName)
         {
             // A null Year is stored as its type's default value.
             return new PlaylistItem
@@ -27,7 +27,7 @@ namespace Velneria.Jukebox.Extensions
         /// <summary>
         /// Same mapping, but the path and title come from CurrentFilePath and CurrentTitle.
         /// </summary>
-        public static PlaylistItem FromTrackInfoViewModel(TrackInfoViewModel track, string playlistName)
+        public static PlaylistItem FromTrackInfoViewModel(this TrackInfoViewModel track, string playlistName)
         {
             return new PlaylistItem
             {

@@ -44,7 +44,7 @@ namespace Velneria.Jukebox.Services
 
         Task<List<string>> GetArtists(string genre);
 
-        Task<List<ArtistAlbumYear>> GetAlbums(string artist);
+        Task<List<ArtistAlbumYear>> GetAlbums(string artist = null);
 
         float GetCacheSize();
 
@@ -65,7 +65,7 @@ namespace Velneria.Jukebox.Services
         /// These return Track, while the database contract returns PlaylistTrack for the matching
         /// queries.
         /// </summary>
-        Task<List<Track>> GetPlaylistTracksByPlaylistNameAndGenre(string playlistName, string genre);
+        Task<List<Track>> GetPlaylistTracksByPlaylistNameAndGenre(string playlistName, string genre = null);
 
         Task<List<Track>> GetPlaylistTracksByArtistAndAlbum(string artist, string album);
 

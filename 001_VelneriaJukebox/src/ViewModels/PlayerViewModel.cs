@@ -4,7 +4,6 @@ using System.Threading.Tasks;
 using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.Command;
 using Microsoft.AppCenter.Analytics;
-using Velneria.Jukebox.Enums;
 using Velneria.Jukebox.Extensions;
 using Xamarin.Forms;
 

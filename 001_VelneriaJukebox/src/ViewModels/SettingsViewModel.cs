@@ -157,9 +157,9 @@ namespace Velneria.Jukebox.ViewModels
 
             // A stored value that does not parse as an OSAppTheme leaves all three theme flags
             // false. The default is the name of Unspecified, which selects "system".
-            if (Enum.TryParse(_settingsService.GetValue<string>("ApplicationTheme", OSAppTheme.Unspecified.ToString()), out OSAppTheme theme))
+            if (Enum.TryParse(_settingsService.GetValue<string>("ApplicationTheme", OSAppTheme.Unspecified.ToString()), out OSAppTheme savedTheme))
             {
-                switch (theme)
+                switch (savedTheme)
                 {
                     case OSAppTheme.Unspecified:
                         IsThemeSystemSelected = true;

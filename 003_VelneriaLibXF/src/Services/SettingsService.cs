@@ -10,7 +10,7 @@ namespace Velneria.Lib.XF.Services
         /// The default goes through Convert to reach the matching Preferences overload; for string,
         /// a null default comes back as an empty string.
         /// </summary>
-        public T GetValue<T>(string key, T defaultValue)
+        public T GetValue<T>(string key, T defaultValue = default)
         {
             if (typeof(T) == typeof(bool))
             {
