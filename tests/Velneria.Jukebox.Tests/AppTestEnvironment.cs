@@ -1,0 +1,118 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Threading.Tasks;
+using Android.App;
+using GalaSoft.MvvmLight.Ioc;
+using Velneria.Jukebox.Droid;
+using Velneria.Jukebox.Models;
+using Velneria.Jukebox.Services;
+using Velneria.Jukebox.ViewModels;
+using Xamarin.Forms;
+
+namespace Velneria.Jukebox.Tests
+{
+    /// <summary>
+    /// Starts the app as the program does (MainActivity through the Android stand-in), on a
+    /// music folder of small tagged audio files. Dialogs and pickers read their answers from the
+    /// console's input, and what the app prints is kept.
+    /// </summary>
+    public class AppTestEnvironment : TestEnvironment
+    {
+        private readonly StringWriter _output = new StringWriter();
+
+        public AppTestEnvironment()
+        {
+            Console.SetOut(TextWriter.Synchronized(_output));
+        }
+
+        public string Output => _output.ToString();
+
+        public App App => (App)Application.Current;
+
+        public ViewModelLocator Locator => App.Locator;
+
+        public IMusicService Music => SimpleIoc.Default.GetInstance<IMusicService>();
+
+        /// <summary>
+        /// The lines that the next dialogs and pickers read.
+        /// </summary>
+        public void Answer(params string[] lines)
+        {
+            Console.SetIn(TextReader.Synchronized(new StringReader(string.Join(Environment.NewLine, lines) + Environment.NewLine)));
+        }
+
+        public void Start(params string[] answers)
+        {
+            SimpleIoc.Default.Reset();
+            Answer(answers);
+            ActivityThread.StartMainActivity(typeof(MainActivity).Assembly);
+        }
+
+        /// <summary>
+        /// A first start on an empty cache, which fills it from the music folder.
+        /// </summary>
+        public async Task StartWithCache()
+        {
+            Start("", "");
+            await WaitUntil(() => Output.Contains("Alert: Cache updated") && Locator.Browser.Genres.Count > 1);
+        }
+
+        public string PathOf(Track track) => Path.Combine(MusicFolder, track.FilePath.Substring("/music/".Length));
+
+        /// <summary>
+        /// The library's tracks as files, of the given length; Alpha has a picture.
+        /// </summary>
+        public void WriteLibrary(double seconds = 1)
+        {
+            foreach (var track in Library.Tracks)
+            {
+                WriteTrack(PathOf(track), track, seconds, track == Library.Alpha);
+            }
+        }
+
+        /// <summary>
+        /// An 8 kHz mono WAV file of silence, tagged by TagLib.
+        /// </summary>
+        public static void WriteTrack(string path, Track track, double seconds = 1, bool withPicture = false)
+        {
+            Directory.CreateDirectory(Path.GetDirectoryName(path));
+            var samples = (int)(8000 * seconds);
+            using (var writer = new BinaryWriter(File.Create(path)))
+            {
+                writer.Write("RIFF"u8);
+                writer.Write(36 + samples);
+                writer.Write("WAVEfmt "u8);
+                writer.Write(16);
+                writer.Write((short)1);
+                writer.Write((short)1);
+                writer.Write(8000);
+                writer.Write(8000);
+                writer.Write((short)1);
+                writer.Write((short)8);
+                writer.Write("data"u8);
+                writer.Write(samples);
+                writer.Write(Enumerable.Repeat((byte)128, samples).ToArray());
+            }
+            if (track == null)
+            {
+                return;
+            }
+            using (var file = TagLib.File.Create(path))
+            {
+                var tag = file.GetTag(TagLib.TagTypes.Id3v2, true);
+                tag.Genres = new[] { track.Genre };
+                tag.Performers = new[] { track.Artist };
+                tag.Album = track.Album;
+                tag.Year = track.Year;
+                tag.Track = track.TrackNumber;
+                tag.Title = track.Title;
+                if (withPicture)
+                {
+                    tag.Pictures = new TagLib.IPicture[] { new TagLib.Picture(new TagLib.ByteVector(new byte[] { 1, 2, 3 })) };
+                }
+                file.Save();
+            }
+        }
+    }
+}
