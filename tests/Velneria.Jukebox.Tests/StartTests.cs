@@ -1,6 +1,7 @@
 using System.Linq;
 using System.Threading.Tasks;
 using Velneria.Jukebox.Models;
+using Velneria.Lib.XF.Services;
 using Xunit;
 
 namespace Velneria.Jukebox.Tests
@@ -28,6 +29,9 @@ namespace Velneria.Jukebox.Tests
             WriteLibrary();
             await StartWithCache();
             await Music.AddToPlaylist(PlaylistItem.FromTrack(await Music.GetTrack("01 Alpha.wav"), Playlists.Queue));
+            // Every 30th start asks for a store review.
+            Assert.DoesNotContain("Store: review requested", Output);
+            new SettingsService().SetValue("ApplicationStartCounter", 29);
 
             Start();
 
@@ -35,6 +39,7 @@ namespace Velneria.Jukebox.Tests
             Assert.Equal(("Band A", "Album One", "Alpha"), (Locator.Player.TrackInfo.Artist, Locator.Player.TrackInfo.Album, Locator.Player.TrackInfo.CurrentTitle));
             Assert.NotNull(Locator.Player.AlbumArt1 ?? Locator.Player.AlbumArt2);
             Assert.Same(Locator.Main.Tabs[0], ((Xamarin.Forms.TabbedPage)App.MainPage).CurrentPage);
+            Assert.Contains("Store: review requested", Output);
         }
     }
 }
