@@ -28,6 +28,16 @@ namespace Velneria.Jukebox.Tests
 
         public string Output => _output.ToString();
 
+        public override void Dispose()
+        {
+            // A track still playing would end in the next test.
+            if (SimpleIoc.Default.IsRegistered<IPlayerService>())
+            {
+                SimpleIoc.Default.GetInstance<IPlayerService>().Player.Pause();
+            }
+            base.Dispose();
+        }
+
         public App App => (App)Application.Current;
 
         public ViewModelLocator Locator => App.Locator;

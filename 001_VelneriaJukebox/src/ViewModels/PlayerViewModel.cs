@@ -256,6 +256,9 @@ namespace Velneria.Jukebox.ViewModels
             // command runs.
             UpdatePlayModeButton();
 
+            // The time left is counted down once a second.
+            Device.StartTimer(TimeSpan.FromSeconds(1), OnDurationTimerTick);
+
             PlayPauseCommand = new RelayCommand(async () =>
             {
                 // Any other playback state, such as buffering or opening, leaves the command doing
