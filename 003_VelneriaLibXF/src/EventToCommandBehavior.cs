@@ -6,10 +6,9 @@ using Xamarin.Forms;
 namespace Velneria.Lib.XF
 {
     /// <summary>
-    /// Runs Command when its view raises the event named by EventName. It takes its view's
-    /// BindingContext, so Command can be bound to the view model.
+    /// Runs Command when its view raises the event named by EventName.
     /// </summary>
-    public class EventToCommandBehavior : Behavior<VisualElement>
+    public class EventToCommandBehavior : BehaviorBase<VisualElement>
     {
         public static readonly BindableProperty EventNameProperty =
             BindableProperty.Create(nameof(EventName), typeof(string), typeof(EventToCommandBehavior));
@@ -32,15 +31,9 @@ namespace Velneria.Lib.XF
             set => SetValue(CommandProperty, value);
         }
 
-        public VisualElement AssociatedObject { get; private set; }
-
         protected override void OnAttachedTo(VisualElement bindable)
         {
             base.OnAttachedTo(bindable);
-            AssociatedObject = bindable;
-            BindingContext = bindable.BindingContext;
-            bindable.BindingContextChanged += OnViewBindingContextChanged;
-
             _eventInfo = bindable.GetType().GetRuntimeEvent(EventName)
                 ?? throw new ArgumentException($"{bindable.GetType().Name} has no event named {EventName}");
             _eventHandler = typeof(EventToCommandBehavior).GetTypeInfo().GetDeclaredMethod(nameof(OnEvent)).CreateDelegate(_eventInfo.EventHandlerType, this);
@@ -50,14 +43,7 @@ namespace Velneria.Lib.XF
         protected override void OnDetachingFrom(VisualElement bindable)
         {
             _eventInfo.RemoveEventHandler(bindable, _eventHandler);
-            bindable.BindingContextChanged -= OnViewBindingContextChanged;
-            AssociatedObject = null;
             base.OnDetachingFrom(bindable);
-        }
-
-        private void OnViewBindingContextChanged(object sender, EventArgs e)
-        {
-            BindingContext = AssociatedObject.BindingContext;
         }
 
         private void OnEvent(object sender, EventArgs eventArgs)
