@@ -22,21 +22,12 @@ namespace Android.Content
         public Intent(string action) => Action = action;
 
         public string Action { get; }
-        public string Type { get; private set; }
-        public List<string> Categories { get; } = new List<string>();
         public Net.Uri Data { get; set; }
 
-        public Intent SetType(string type)
-        {
-            Type = type;
-            return this;
-        }
+        // The picker here offers every file, whatever type and category are asked for.
+        public Intent SetType(string type) => this;
 
-        public Intent AddCategory(string category)
-        {
-            Categories.Add(category);
-            return this;
-        }
+        public Intent AddCategory(string category) => this;
 
         public Intent PutExtra(string name, string value)
         {
@@ -123,8 +114,6 @@ namespace Android.Net
         public string Path => _uri.LocalPath;
 
         public static Uri Parse(string uriString) => new Uri(new System.Uri(uriString));
-
-        public override string ToString() => _uri.AbsoluteUri;
     }
 }
 

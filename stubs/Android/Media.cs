@@ -19,11 +19,7 @@ namespace Android.Media
 
         public event EventHandler Completion;
 
-        public bool IsPlaying => _playedTime.IsRunning;
-
         public int CurrentPosition => (int)Math.Min(_playedTime.Elapsed.TotalMilliseconds, _duration.TotalMilliseconds);
-
-        public int Duration => (int)_duration.TotalMilliseconds;
 
         public void SetDataSource(string path)
         {
@@ -115,8 +111,6 @@ namespace Android.Media
 
         private MediaMetadata(Dictionary<string, object> values) => _values = values;
 
-        public string GetString(string key) => _values.TryGetValue(key, out var value) ? value as string : null;
-
         public class Builder
         {
             private readonly Dictionary<string, object> _values = new Dictionary<string, object>();
@@ -149,10 +143,10 @@ namespace Android.Media.Session
         {
         }
 
+        private MediaMetadata _metadata;
+
         public bool Active { get; set; }
 
-        public MediaMetadata Metadata { get; private set; }
-
-        public void SetMetadata(MediaMetadata metadata) => Metadata = metadata;
+        public void SetMetadata(MediaMetadata metadata) => _metadata = metadata;
     }
 }
