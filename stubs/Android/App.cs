@@ -2,9 +2,12 @@
 // attribute, the document picker behind StartActivityForResult, AppCompat and
 // Plugin.CurrentActivity.
 using System;
+using System.Collections.Concurrent;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Threading;
+using System.Threading.Tasks;
 using Android.Content;
 using Android.OS;
 
@@ -61,17 +64,71 @@ namespace Android.App
 
     /// <summary>
     /// The system's part of a start: it creates the app's data folder and starts the activity
-    /// marked MainLauncher.
+    /// marked MainLauncher. It also runs the app's main thread, whose looper runs the UI's work
+    /// one item at a time; work awaited there comes back to it.
     /// </summary>
     public static class ActivityThread
     {
+        private static readonly BlockingCollection<Action> MainLooper = new BlockingCollection<Action>();
+        private static readonly Thread MainThread = StartMainThread();
+
+        public static bool IsMainThread => Thread.CurrentThread == MainThread;
+
+        public static void Post(Action action) => MainLooper.Add(action);
+
+        /// <summary>
+        /// Runs the work on the main thread; the task ends when the work has.
+        /// </summary>
+        public static Task RunOnMainThread(Func<Task> work)
+        {
+            var done = new TaskCompletionSource();
+            Post(async () =>
+            {
+                try
+                {
+                    await work();
+                    done.SetResult();
+                }
+                catch (Exception e)
+                {
+                    done.SetException(e);
+                }
+            });
+            return done.Task;
+        }
+
         public static Activity StartMainActivity(Assembly assembly)
         {
             Directory.CreateDirectory(System.Environment.GetFolderPath(System.Environment.SpecialFolder.LocalApplicationData));
             var activityType = assembly.GetTypes().Single(x => x.GetCustomAttribute<ActivityAttribute>()?.MainLauncher == true);
             var activity = (Activity)System.Activator.CreateInstance(activityType);
-            activity.PerformCreate(null);
+            RunOnMainThread(() =>
+            {
+                activity.PerformCreate(null);
+                return Task.CompletedTask;
+            }).Wait();
             return activity;
+        }
+
+        private static Thread StartMainThread()
+        {
+            var thread = new Thread(() =>
+            {
+                SynchronizationContext.SetSynchronizationContext(new MainThreadContext());
+                foreach (var action in MainLooper.GetConsumingEnumerable())
+                {
+                    action();
+                }
+            }) { IsBackground = true, Name = "main" };
+            thread.Start();
+            return thread;
+        }
+
+        private class MainThreadContext : SynchronizationContext
+        {
+            public override void Post(SendOrPostCallback callback, object state) => MainLooper.Add(() => callback(state));
+
+            public override SynchronizationContext CreateCopy() => this;
         }
     }
 }

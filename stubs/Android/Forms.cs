@@ -28,13 +28,13 @@ namespace Xamarin.Forms
 
         private class PlatformServices : IPlatformServices
         {
-            public bool IsInvokeRequired => false;
+            public bool IsInvokeRequired => !ActivityThread.IsMainThread;
 
             public string RuntimePlatform => Device.Android;
 
             public OSAppTheme RequestedTheme => OSAppTheme.Light;
 
-            public void BeginInvokeOnMainThread(Action action) => action();
+            public void BeginInvokeOnMainThread(Action action) => ActivityThread.Post(action);
 
             public Assembly[] GetAssemblies() => AppDomain.CurrentDomain.GetAssemblies();
 
@@ -42,13 +42,19 @@ namespace Xamarin.Forms
 
             public void StartTimer(TimeSpan interval, Func<bool> callback)
             {
+                // The callback runs on the main thread, as long as it answers true.
                 Task.Run(async () =>
                 {
-                    do
+                    var repeat = true;
+                    while (repeat)
                     {
                         await Task.Delay(interval);
+                        await ActivityThread.RunOnMainThread(() =>
+                        {
+                            repeat = callback();
+                            return Task.CompletedTask;
+                        });
                     }
-                    while (callback());
                 });
             }
 

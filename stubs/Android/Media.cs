@@ -17,6 +17,9 @@ namespace Android.Media
         private bool _isPrepared;
         private Timer _completionTimer;
 
+        // Completion comes on the looper of the thread that made the player.
+        private readonly SynchronizationContext _looper = SynchronizationContext.Current;
+
         public event EventHandler Completion;
 
         public int CurrentPosition => (int)Math.Min(_playedTime.Elapsed.TotalMilliseconds, _duration.TotalMilliseconds);
@@ -94,7 +97,14 @@ namespace Android.Media
                 }
                 Pause();
             }
-            Completion?.Invoke(this, EventArgs.Empty);
+            if (_looper == null)
+            {
+                Completion?.Invoke(this, EventArgs.Empty);
+            }
+            else
+            {
+                _looper.Post(_ => Completion?.Invoke(this, EventArgs.Empty), null);
+            }
         }
 
         private static TimeSpan Max(TimeSpan a, TimeSpan b) => a > b ? a : b;

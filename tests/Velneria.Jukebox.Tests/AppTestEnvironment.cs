@@ -8,7 +8,9 @@ using Velneria.Jukebox.Droid;
 using Velneria.Jukebox.Models;
 using Velneria.Jukebox.Services;
 using Velneria.Jukebox.ViewModels;
+using Velneria.Lib.XF.Services;
 using Xamarin.Forms;
+using Xunit;
 
 namespace Velneria.Jukebox.Tests
 {
@@ -30,12 +32,46 @@ namespace Velneria.Jukebox.Tests
 
         public override void Dispose()
         {
-            // A track still playing would end in the next test.
-            if (SimpleIoc.Default.IsRegistered<IPlayerService>())
+            // A track still playing would end in the next test, and the app's pending work is
+            // let finish.
+            OnMain(() =>
             {
-                SimpleIoc.Default.GetInstance<IPlayerService>().Player.Pause();
-            }
+                if (SimpleIoc.Default.IsRegistered<IPlayerService>())
+                {
+                    SimpleIoc.Default.GetInstance<IPlayerService>().Player.Pause();
+                }
+            }).Wait();
+            OnMain(() => { }).Wait();
             base.Dispose();
+        }
+
+        /// <summary>
+        /// What a user does runs on the app's main thread.
+        /// </summary>
+        public static Task OnMain(Action action) => ActivityThread.RunOnMainThread(() =>
+        {
+            action();
+            return Task.CompletedTask;
+        });
+
+        public static Task OnMain(Func<Task> action) => ActivityThread.RunOnMainThread(action);
+
+        /// <summary>
+        /// Polls until the condition holds on the main thread, for work that the app runs there
+        /// or in the background.
+        /// </summary>
+        public static async Task WaitUntil(Func<bool> condition)
+        {
+            var holds = false;
+            for (var i = 0; i < 200 && !holds; i++)
+            {
+                await OnMain(() => holds = condition());
+                if (!holds)
+                {
+                    await Task.Delay(50);
+                }
+            }
+            Assert.True(holds, "timed out");
         }
 
         public App App => (App)Application.Current;
@@ -52,11 +88,17 @@ namespace Velneria.Jukebox.Tests
             Console.SetIn(TextReader.Synchronized(new StringReader(string.Join(Environment.NewLine, lines) + Environment.NewLine)));
         }
 
-        public void Start(params string[] answers)
+        /// <summary>
+        /// Starts the app and waits until its main page has loaded, which ends by counting the
+        /// start.
+        /// </summary>
+        public async Task Start(params string[] answers)
         {
+            var starts = new SettingsService().GetValue<int>("ApplicationStartCounter");
             SimpleIoc.Default.Reset();
             Answer(answers);
             ActivityThread.StartMainActivity(typeof(MainActivity).Assembly);
+            await WaitUntil(() => new SettingsService().GetValue<int>("ApplicationStartCounter") > starts);
         }
 
         /// <summary>
@@ -64,7 +106,7 @@ namespace Velneria.Jukebox.Tests
         /// </summary>
         public async Task StartWithCache()
         {
-            Start("", "");
+            await Start("", "");
             await WaitUntil(() => Output.Contains("Alert: Cache updated") && Locator.Browser.Genres.Count > 1);
         }
 

@@ -17,7 +17,7 @@ namespace Velneria.Jukebox.Tests
             StartWithCache().Wait();
         }
 
-        private async Task Star(string fileName) => await Music.AddToPlaylist(PlaylistItem.FromTrack(await Music.GetTrack(fileName), Playlists.Favorites));
+        private async Task Star(string fileName) => await OnMain(async () => await Music.AddToPlaylist(PlaylistItem.FromTrack(await Music.GetTrack(fileName), Playlists.Favorites)));
 
         [Fact]
         public async Task FavoritesStaySortedByArtistAlbumAndTitleAndOneCanBeRemoved()
@@ -28,10 +28,10 @@ namespace Velneria.Jukebox.Tests
             var favorites = Locator.Favorites;
             Assert.Equal(new[] { "Alpha", "Gamma", "Delta" }, favorites.Tracks.Select(x => x.Title));
 
-            favorites.Tracks[1].RemoveTrackFromFavoritesCommand.Execute(null);
+            await OnMain(() => favorites.Tracks[1].RemoveTrackFromFavoritesCommand.Execute(null));
 
             await WaitUntil(() => favorites.Tracks.Count == 2);
-            await favorites.UpdateTracks();
+            await OnMain(() => favorites.UpdateTracks());
             Assert.Equal(new[] { "Alpha", "Delta" }, favorites.Tracks.Select(x => x.Title));
         }
 
@@ -42,14 +42,14 @@ namespace Velneria.Jukebox.Tests
             File.WriteAllLines(file, new[] { PathOf(Library.Beta), "Blue/01 Delta.wav" });
             Answer(file, "");
 
-            Locator.Favorites.ImportPlaylistCommand.Execute(null);
+            await OnMain(() => Locator.Favorites.ImportPlaylistCommand.Execute(null));
 
             await WaitUntil(() => Output.Contains("Alert: Favorites imported"));
             Assert.Contains("New: 2\nExisting: 0\nFailed: 0", Output);
             Assert.Equal(new[] { "Beta", "Delta" }, Locator.Favorites.Tracks.Select(x => x.Title));
 
             Answer("y");
-            Locator.Favorites.ClearPlaylistCommand.Execute(null);
+            await OnMain(() => Locator.Favorites.ClearPlaylistCommand.Execute(null));
             await WaitUntil(() => Locator.Favorites.Tracks.Count == 0);
         }
 
@@ -73,7 +73,7 @@ namespace Velneria.Jukebox.Tests
 
         private async Task Export(string genre, string path)
         {
-            Locator.Favorites.ExportPlaylistCommand.Execute(null);
+            await OnMain(() => Locator.Favorites.ExportPlaylistCommand.Execute(null));
             await WaitUntil(() => PopupNavigation.PopupStack.Count == 1);
             var dialog = (ExportPlaylistDialog)PopupNavigation.PopupStack[0];
             var viewModel = (ExportPlaylistDialogViewModel)dialog.BindingContext;
@@ -81,7 +81,7 @@ namespace Velneria.Jukebox.Tests
             viewModel.SelectedGenre = genre;
             Answer(path, "");
 
-            dialog.FindByName<Button>("PrimaryButton").SendClicked();
+            await OnMain(() => dialog.FindByName<Button>("PrimaryButton").SendClicked());
 
             await WaitUntil(() => Output.Split("Alert: Favorites exported").Length == (genre == "All" ? 2 : 3));
         }

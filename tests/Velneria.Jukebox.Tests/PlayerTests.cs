@@ -25,13 +25,13 @@ namespace Velneria.Jukebox.Tests
         {
             foreach (var track in tracks)
             {
-                await Music.AddToPlaylist(PlaylistItem.FromTrack(await Music.GetTrack(Path.GetFileName(track.FilePath)), Playlists.Queue));
+                await OnMain(async () => await OnMain(async () => await Music.AddToPlaylist(PlaylistItem.FromTrack(await Music.GetTrack(Path.GetFileName(track.FilePath)), Playlists.Queue))));
             }
         }
 
         private async Task PlayAndWaitFor(string title)
         {
-            Locator.Player.PlayPauseCommand.Execute(null);
+            await OnMain(() => Locator.Player.PlayPauseCommand.Execute(null));
             await WaitUntil(() => Locator.Player.TrackInfo?.CurrentTitle == title && Locator.Player.IsNextButtonEnabled);
         }
 
@@ -47,13 +47,13 @@ namespace Velneria.Jukebox.Tests
             Assert.NotNull(player.AlbumArt1 ?? player.AlbumArt2);
             Assert.Equal((MediaPlaybackState.Playing, Icons.Pause), (MediaPlayer.PlaybackSessionPlaybackState, player.PlayPauseIcon));
 
-            player.PlayPauseCommand.Execute(null);
+            await OnMain(() => player.PlayPauseCommand.Execute(null));
             Assert.Equal((MediaPlaybackState.Paused, Icons.Play), (MediaPlayer.PlaybackSessionPlaybackState, player.PlayPauseIcon));
             var position = MediaPlayer.PlaybackSessionPositionTotalSeconds;
             await Task.Delay(200);
             Assert.Equal(position, MediaPlayer.PlaybackSessionPositionTotalSeconds);
 
-            player.PlayPauseCommand.Execute(null);
+            await OnMain(() => player.PlayPauseCommand.Execute(null));
             Assert.Equal((MediaPlaybackState.Playing, Icons.Pause), (MediaPlayer.PlaybackSessionPlaybackState, player.PlayPauseIcon));
             Assert.Equal("Alpha", player.TrackInfo.CurrentTitle);
         }
@@ -65,25 +65,28 @@ namespace Velneria.Jukebox.Tests
             var player = Locator.Player;
             await PlayAndWaitFor("Alpha");
 
-            player.PlayNextCommand.Execute(null);
-            Assert.False(player.IsPlayPauseButtonEnabled || player.IsNextButtonEnabled || player.IsFavoriteButtonEnabled || player.IsGoToAlbumButtonEnabled || player.IsPlayModeButtonEnabled);
+            await OnMain(() =>
+            {
+                player.PlayNextCommand.Execute(null);
+                Assert.False(player.IsPlayPauseButtonEnabled || player.IsNextButtonEnabled || player.IsFavoriteButtonEnabled || player.IsGoToAlbumButtonEnabled || player.IsPlayModeButtonEnabled);
+            });
             await WaitUntil(() => player.TrackInfo.CurrentTitle == "Beta" && player.IsPlayModeButtonEnabled);
             Assert.Equal(new[] { "Beta" }, Locator.Queue.QueueItems.Select(x => x.Title));
 
             // The queue runs out: with no shuffle the album goes on to the next one.
-            player.PlayNextCommand.Execute(null);
+            await OnMain(() => player.PlayNextCommand.Execute(null));
             await WaitUntil(() => player.TrackInfo.CurrentTitle == "Gamma" && player.IsNextButtonEnabled);
             Assert.Equal(new[] { "Gamma" }, Locator.Queue.QueueItems.Select(x => x.Title));
             Assert.Equal(MediaPlaybackState.Playing, MediaPlayer.PlaybackSessionPlaybackState);
 
             // A shuffle mode deals from the list built for the top item, here its album.
-            player.TogglePlayModeCommand.Execute(null);
+            await OnMain(() => player.TogglePlayModeCommand.Execute(null));
             for (var i = 0; i < 3; i++)
             {
-                player.TogglePlayModeCommand.Execute(null);
+                await OnMain(() => player.TogglePlayModeCommand.Execute(null));
             }
             Assert.Equal(Resources.EnumPlayModeShuffleAlbum, player.PlayModeText);
-            player.PlayNextCommand.Execute(null);
+            await OnMain(() => player.PlayNextCommand.Execute(null));
             await WaitUntil(() => player.IsNextButtonEnabled);
             Assert.Equal("Gamma", player.TrackInfo.CurrentTitle);
             Assert.Equal(new[] { "Gamma" }, (await Music.GetPlaylistItems(Playlists.Shuffle, PlaylistOrder.DateInserted)).Select(x => x.Title));
@@ -121,32 +124,32 @@ namespace Velneria.Jukebox.Tests
             var player = Locator.Player;
             await PlayAndWaitFor("Gamma");
 
-            player.ToggleTrackFavoriteCommand.Execute(null);
+            await OnMain(() => player.ToggleTrackFavoriteCommand.Execute(null));
             await WaitUntil(() => player.IsTrackFavorite);
             Assert.Equal("Gamma", Assert.Single(Locator.Favorites.Tracks).Title);
-            await Music.ClearPlaylistItems(Playlists.Favorites);
+            await OnMain(async () => await Music.ClearPlaylistItems(Playlists.Favorites));
             Assert.False(player.IsTrackFavorite);
 
-            player.GoToAlbumCommand.Execute(null);
-            await WaitUntil(() => Locator.Browser.AlbumInfo?.Album == "Album Two");
-            Assert.Same(Locator.Main.Tabs[1], ((TabbedPage)App.MainPage).CurrentPage);
+            await OnMain(() => player.GoToAlbumCommand.Execute(null));
+            await WaitUntil(() => ((TabbedPage)App.MainPage).CurrentPage == Locator.Main.Tabs[1]);
+            Assert.Equal("Album Two", Locator.Browser.AlbumInfo.Album);
         }
 
         [Fact]
-        public void ThePlayModeButtonCyclesTheSevenModesAndTheModeAndVolumeAreKeptAcrossStarts()
+        public async Task ThePlayModeButtonCyclesTheSevenModesAndTheModeAndVolumeAreKeptAcrossStarts()
         {
             var texts = new List<string>();
             for (var i = 0; i < 7; i++)
             {
-                Locator.Player.TogglePlayModeCommand.Execute(null);
+                await OnMain(() => Locator.Player.TogglePlayModeCommand.Execute(null));
                 texts.Add(Locator.Player.PlayModeText);
             }
             Assert.Equal(new[] { Resources.EnumPlayModeShuffleAll, Resources.EnumPlayModeShuffleGenre, Resources.EnumPlayModeShuffleArtist, Resources.EnumPlayModeShuffleAlbum, Resources.EnumPlayModeShufflePlaylist, Resources.EnumPlayModeShuffleGenrePlaylist, Resources.EnumPlayModeNoShuffle }, texts);
             Assert.False(Locator.Player.IsShufflePlayMode);
 
-            Locator.Player.TogglePlayModeCommand.Execute(null);
+            await OnMain(() => Locator.Player.TogglePlayModeCommand.Execute(null));
             new SettingsService().SetValue("Volume", 0.3);
-            Start();
+            await Start();
 
             Assert.Equal((Resources.EnumPlayModeShuffleAll, true), (Locator.Player.PlayModeText, Locator.Player.IsShufflePlayMode));
             Assert.Equal(PlayMode.ShuffleAll, SimpleIoc.Default.GetInstance<IPlayModeService>().PlayMode);

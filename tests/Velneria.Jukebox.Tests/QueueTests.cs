@@ -14,7 +14,7 @@ namespace Velneria.Jukebox.Tests
             StartWithCache().Wait();
         }
 
-        private async Task Queue(string fileName) => await Music.AddToPlaylist(PlaylistItem.FromTrack(await Music.GetTrack(fileName), Playlists.Queue));
+        private async Task Queue(string fileName) => await OnMain(async () => await Music.AddToPlaylist(PlaylistItem.FromTrack(await Music.GetTrack(fileName), Playlists.Queue)));
 
         [Fact]
         public async Task TheQueueKeepsInsertionOrderWithPositionsAsItemsComeAndGo()
@@ -25,10 +25,10 @@ namespace Velneria.Jukebox.Tests
             var queue = Locator.Queue;
             Assert.Equal(new[] { ("Delta", 1), ("Alpha", 2), ("Beta", 3) }, queue.QueueItems.Select(x => (x.Title, x.Position)));
 
-            await Music.RemoveTopPlaylistItem();
+            await OnMain(async () => await Music.RemoveTopPlaylistItem());
 
             Assert.Equal(new[] { ("Alpha", 1), ("Beta", 2) }, queue.QueueItems.Select(x => (x.Title, x.Position)));
-            await queue.UpdateTracks();
+            await OnMain(() => queue.UpdateTracks());
             Assert.Equal(new[] { ("Alpha", 1), ("Beta", 2) }, queue.QueueItems.Select(x => (x.Title, x.Position)));
         }
 
@@ -40,18 +40,18 @@ namespace Velneria.Jukebox.Tests
             File.WriteAllLines(file, new[] { "#EXTM3U", "Band A/Album One/01 Alpha.wav", "Band B/Blue/01 Delta.wav", "", "Band B/Blue/02 Epsilon.wav", "Band C/missing.wav" });
             Answer(file, "");
 
-            Locator.Queue.ImportQueueCommand.Execute(null);
+            await OnMain(() => Locator.Queue.ImportQueueCommand.Execute(null));
 
             await WaitUntil(() => Output.Contains("Alert: Queue imported") && !Locator.Queue.IsProgressBarVisible);
             Assert.Contains("New: 2\nExisting: 1\nFailed: 1", Output);
             Assert.Equal(new[] { "Alpha", "Delta", "Epsilon" }, Locator.Queue.QueueItems.Select(x => x.Title));
 
             Answer("n");
-            Locator.Queue.ClearQueueCommand.Execute(null);
+            await OnMain(() => Locator.Queue.ClearQueueCommand.Execute(null));
             await WaitUntil(() => Output.Contains("Alert: Clear queue"));
             Assert.Equal(3, Locator.Queue.QueueItems.Count);
             Answer("y");
-            Locator.Queue.ClearQueueCommand.Execute(null);
+            await OnMain(() => Locator.Queue.ClearQueueCommand.Execute(null));
             await WaitUntil(() => Locator.Queue.QueueItems.Count == 0);
             Assert.Equal(0, await Music.GetPlaylistItemCount(Playlists.Queue));
         }

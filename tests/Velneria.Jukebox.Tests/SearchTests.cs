@@ -13,19 +13,19 @@ namespace Velneria.Jukebox.Tests
             await StartWithCache();
             var search = Locator.Search;
 
-            search.SearchText = "alb";
-            search.SearchTracksCommand.Execute(null);
+            await OnMain(() => search.SearchText = "alb");
+            await OnMain(() => search.SearchTracksCommand.Execute(null));
             await WaitUntil(() => search.Tracks.Count == 3);
             Assert.Equal(new[] { "Alpha", "Beta", "Gamma" }, search.Tracks.Select(x => x.Title).OrderBy(x => x));
 
             // An empty text leaves the results.
-            search.SearchText = "";
-            search.SearchTextEnteredCommand.Execute(null);
+            await OnMain(() => search.SearchText = "");
+            await OnMain(() => search.SearchTextEnteredCommand.Execute(null));
             Assert.Equal(3, search.Tracks.Count);
 
             var track = search.Tracks[0];
-            track.ToggleTrackFavoriteCommand.Execute(null);
-            track.AddTrackToQueueCommand.Execute(null);
+            await OnMain(() => track.ToggleTrackFavoriteCommand.Execute(null));
+            await OnMain(() => track.AddTrackToQueueCommand.Execute(null));
             await WaitUntil(() => track.IsTrackFavorite && !track.IsTrackNotInQueue);
         }
     }

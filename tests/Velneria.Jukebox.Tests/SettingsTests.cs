@@ -22,9 +22,11 @@ namespace Velneria.Jukebox.Tests
             WriteTrack(Path.Combine(MusicFolder, "Band C", "Folk.wav"), new Track { Genre = "Folk", Artist = "Band C", Album = "Green", Title = "Zeta" });
             Answer("");
 
-            Locator.Settings.UpdateCacheCommand.Execute(null);
-
-            Assert.True(Locator.Settings.IsProgressBarVisible);
+            await OnMain(() =>
+            {
+                Locator.Settings.UpdateCacheCommand.Execute(null);
+                Assert.True(Locator.Settings.IsProgressBarVisible);
+            });
             await WaitUntil(() => !Locator.Settings.IsProgressBarVisible && Locator.Browser.Genres.Contains("Folk"));
             Assert.Equal(3, Output.Split("Alert: Cache updated").Length);
             Assert.Equal((1.0, "6 / 6"), (Locator.Settings.ProgressBarProgress, Locator.Settings.ProgressBarStatus));
@@ -38,12 +40,12 @@ namespace Velneria.Jukebox.Tests
             await StartWithCache();
 
             Answer("n");
-            Locator.Settings.ClearCacheCommand.Execute(null);
+            await OnMain(() => Locator.Settings.ClearCacheCommand.Execute(null));
             await WaitUntil(() => Output.Contains("Alert: Clear cache"));
             Assert.Equal(5, await Music.GetTrackCount());
 
             Answer("y");
-            Locator.Settings.ClearCacheCommand.Execute(null);
+            await OnMain(() => Locator.Settings.ClearCacheCommand.Execute(null));
             await WaitUntil(() => Locator.Browser.Genres.Count == 1);
             Assert.Equal(0, await Music.GetTrackCount());
         }
@@ -52,10 +54,10 @@ namespace Velneria.Jukebox.Tests
         public async Task CacheInfoShowsTheCounts()
         {
             await StartWithCache();
-            await Music.AddToPlaylist(PlaylistItem.FromTrack(await Music.GetTrack("01 Alpha.wav"), Playlists.Favorites));
+            await OnMain(async () => await OnMain(async () => await Music.AddToPlaylist(PlaylistItem.FromTrack(await Music.GetTrack("01 Alpha.wav"), Playlists.Favorites))));
             Answer("");
 
-            Locator.Settings.ShowCacheInfoCommand.Execute(null);
+            await OnMain(() => Locator.Settings.ShowCacheInfoCommand.Execute(null));
 
             await WaitUntil(() => Output.Contains("Alert: Cache info"));
             Assert.Contains("Tracks: 5\nAlbums: 3\nFavorites: 1\nCache file size: ", Output);
@@ -68,14 +70,14 @@ namespace Velneria.Jukebox.Tests
             await StartWithCache();
             var themes = ((StackLayout)((Grid)((ContentView)Locator.Main.Tabs[5].Content).Content).Children[0]).Children.OfType<RadioButton>().ToList();
 
-            themes[2].IsChecked = true;
+            await OnMain(() => themes[2].IsChecked = true);
 
             Assert.Equal((false, false, true), (Locator.Settings.IsThemeSystemSelected, Locator.Settings.IsThemeLightSelected, Locator.Settings.IsThemeDarkSelected));
             Assert.Equal(OSAppTheme.Dark, App.UserAppTheme);
             Assert.Equal(AppCompatDelegate.ModeNightYes, AppCompatDelegate.DefaultNightMode);
 
             AppCompatDelegate.DefaultNightMode = AppCompatDelegate.ModeNightFollowSystem;
-            Start();
+            await Start();
 
             Assert.Equal(OSAppTheme.Dark, App.UserAppTheme);
             Assert.Equal(AppCompatDelegate.ModeNightYes, AppCompatDelegate.DefaultNightMode);
@@ -87,7 +89,7 @@ namespace Velneria.Jukebox.Tests
         {
             await StartWithCache();
 
-            Locator.Settings.RateAppCommand.Execute(null);
+            await OnMain(() => Locator.Settings.RateAppCommand.Execute(null));
 
             Assert.Contains("Store: review page opened", Output);
         }

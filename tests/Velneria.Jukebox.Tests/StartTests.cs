@@ -28,18 +28,18 @@ namespace Velneria.Jukebox.Tests
         {
             WriteLibrary();
             await StartWithCache();
-            await Music.AddToPlaylist(PlaylistItem.FromTrack(await Music.GetTrack("01 Alpha.wav"), Playlists.Queue));
+            await OnMain(async () => await OnMain(async () => await Music.AddToPlaylist(PlaylistItem.FromTrack(await Music.GetTrack("01 Alpha.wav"), Playlists.Queue))));
             // Every 30th start asks for a store review.
             Assert.DoesNotContain("Store: review requested", Output);
             new SettingsService().SetValue("ApplicationStartCounter", 29);
 
-            Start();
+            await Start();
 
             await WaitUntil(() => Locator.Player.TrackInfo != null);
             Assert.Equal(("Band A", "Album One", "Alpha"), (Locator.Player.TrackInfo.Artist, Locator.Player.TrackInfo.Album, Locator.Player.TrackInfo.CurrentTitle));
             Assert.NotNull(Locator.Player.AlbumArt1 ?? Locator.Player.AlbumArt2);
             Assert.Same(Locator.Main.Tabs[0], ((Xamarin.Forms.TabbedPage)App.MainPage).CurrentPage);
-            Assert.Contains("Store: review requested", Output);
+            await WaitUntil(() => Output.Contains("Store: review requested"));
         }
     }
 }

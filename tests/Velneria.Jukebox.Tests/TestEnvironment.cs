@@ -37,18 +37,6 @@ namespace Velneria.Jukebox.Tests
         {
             Directory.Delete(Root, true);
         }
-
-        /// <summary>
-        /// Polls until the condition holds, for work that the app runs in the background.
-        /// </summary>
-        public static async Task WaitUntil(Func<bool> condition)
-        {
-            for (var i = 0; i < 200 && !condition(); i++)
-            {
-                await Task.Delay(50);
-            }
-            Assert.True(condition(), "timed out");
-        }
     }
 
     /// <summary>
