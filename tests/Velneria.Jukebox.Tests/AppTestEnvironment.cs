@@ -110,6 +110,17 @@ namespace Velneria.Jukebox.Tests
             await WaitUntil(() => Output.Contains("Alert: Cache updated") && Locator.Browser.Genres.Count > 1);
         }
 
+        /// <summary>
+        /// Adds the library's tracks, as the cache holds them, to a playlist.
+        /// </summary>
+        public Task AddTo(string playlistName, params Track[] tracks) => OnMain(async () =>
+        {
+            foreach (var track in tracks)
+            {
+                await Music.AddToPlaylist(PlaylistItem.FromTrack(await Music.GetTrack(Path.GetFileName(track.FilePath)), playlistName));
+            }
+        });
+
         public string PathOf(Track track) => Path.Combine(MusicFolder, track.FilePath.Substring("/music/".Length));
 
         /// <summary>

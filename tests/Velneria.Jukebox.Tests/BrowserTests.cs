@@ -16,8 +16,8 @@ namespace Velneria.Jukebox.Tests
         [Fact]
         public async Task GenreArtistAndAlbumPickersLeadToTheAlbumWithItsInfoArtAndFlaggedTracks()
         {
-            await OnMain(async () => await OnMain(async () => await Music.AddToPlaylist(PlaylistItem.FromTrack(await Music.GetTrack("02 Beta.wav"), Playlists.Favorites))));
-            await OnMain(async () => await OnMain(async () => await Music.AddToPlaylist(PlaylistItem.FromTrack(await Music.GetTrack("01 Alpha.wav"), Playlists.Queue))));
+            await AddTo(Playlists.Favorites, Library.Beta);
+            await AddTo(Playlists.Queue, Library.Alpha);
             var browser = Locator.Browser;
 
             await OnMain(() => browser.SelectedGenre = "Jazz");
@@ -52,7 +52,7 @@ namespace Velneria.Jukebox.Tests
         [Fact]
         public async Task AddingTheAlbumQueuesItsUnqueuedTracksAndATracksButtonsSetItsFlags()
         {
-            await OnMain(async () => await OnMain(async () => await Music.AddToPlaylist(PlaylistItem.FromTrack(await Music.GetTrack("02 Beta.wav"), Playlists.Queue))));
+            await AddTo(Playlists.Queue, Library.Beta);
             var browser = Locator.Browser;
             await OnMain(() => browser.LoadAlbum("Band A", "Album One"));
 

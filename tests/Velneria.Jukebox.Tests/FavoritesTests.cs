@@ -17,14 +17,10 @@ namespace Velneria.Jukebox.Tests
             StartWithCache().Wait();
         }
 
-        private async Task Star(string fileName) => await OnMain(async () => await Music.AddToPlaylist(PlaylistItem.FromTrack(await Music.GetTrack(fileName), Playlists.Favorites)));
-
         [Fact]
         public async Task FavoritesStaySortedByArtistAlbumAndTitleAndOneCanBeRemoved()
         {
-            await Star("01 Delta.wav");
-            await Star("01 Gamma.wav");
-            await Star("01 Alpha.wav");
+            await AddTo(Playlists.Favorites, Library.Delta, Library.Gamma, Library.Alpha);
             var favorites = Locator.Favorites;
             Assert.Equal(new[] { "Alpha", "Gamma", "Delta" }, favorites.Tracks.Select(x => x.Title));
 
@@ -56,8 +52,7 @@ namespace Velneria.Jukebox.Tests
         [Fact]
         public async Task ExportWritesAllFavoritesOrOneGenreThroughTheDialog()
         {
-            await Star("01 Delta.wav");
-            await Star("01 Alpha.wav");
+            await AddTo(Playlists.Favorites, Library.Delta, Library.Alpha);
             var all = Path.Combine(MusicFolder, "all.m3u");
             var jazz = Path.Combine(MusicFolder, "jazz.m3u");
 

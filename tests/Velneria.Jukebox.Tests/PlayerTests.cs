@@ -21,14 +21,6 @@ namespace Velneria.Jukebox.Tests
 
         private IMediaPlayerService MediaPlayer => SimpleIoc.Default.GetInstance<IPlayerService>().Player;
 
-        private async Task Queue(params Track[] tracks)
-        {
-            foreach (var track in tracks)
-            {
-                await OnMain(async () => await OnMain(async () => await Music.AddToPlaylist(PlaylistItem.FromTrack(await Music.GetTrack(Path.GetFileName(track.FilePath)), Playlists.Queue))));
-            }
-        }
-
         private async Task PlayAndWaitFor(string title)
         {
             await OnMain(() => Locator.Player.PlayPauseCommand.Execute(null));
@@ -38,7 +30,7 @@ namespace Velneria.Jukebox.Tests
         [Fact]
         public async Task PlayStartsTheTopOfTheQueueThenPausesAndResumes()
         {
-            await Queue(Library.Alpha, Library.Beta);
+            await AddTo(Playlists.Queue, Library.Alpha, Library.Beta);
             var player = Locator.Player;
 
             await PlayAndWaitFor("Alpha");
@@ -61,7 +53,7 @@ namespace Velneria.Jukebox.Tests
         [Fact]
         public async Task NextPlaysTheFollowingItemAndThePlayModeWhenTheQueueRunsOut()
         {
-            await Queue(Library.Alpha, Library.Beta);
+            await AddTo(Playlists.Queue, Library.Alpha, Library.Beta);
             var player = Locator.Player;
             await PlayAndWaitFor("Alpha");
 
@@ -95,7 +87,7 @@ namespace Velneria.Jukebox.Tests
         [Fact]
         public async Task ATrackThatEndsPlaysTheNextAndTheTimeLeftCountsDown()
         {
-            await Queue(Library.Delta, Library.Epsilon);
+            await AddTo(Playlists.Queue, Library.Delta, Library.Epsilon);
             await PlayAndWaitFor("Delta");
 
             await WaitUntil(() => Locator.Player.DurationTimeLeft < 2);
@@ -106,7 +98,7 @@ namespace Velneria.Jukebox.Tests
         [Fact]
         public async Task AFileThatCannotBePlayedRaisesTheTrackErrorAndDoesNotPlay()
         {
-            await Queue(Library.Beta);
+            await AddTo(Playlists.Queue, Library.Beta);
             File.WriteAllText(PathOf(Library.Beta), "not audio");
             var errors = new List<TrackErrorEventArgs>();
             SimpleIoc.Default.GetInstance<IPlayerService>().TrackError += (sender, args) => errors.Add(args);
@@ -120,7 +112,7 @@ namespace Velneria.Jukebox.Tests
         [Fact]
         public async Task TheCurrentTrackIsStarredAndItsAlbumOpensInTheBrowser()
         {
-            await Queue(Library.Gamma);
+            await AddTo(Playlists.Queue, Library.Gamma);
             var player = Locator.Player;
             await PlayAndWaitFor("Gamma");
 

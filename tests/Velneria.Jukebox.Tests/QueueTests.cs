@@ -14,14 +14,10 @@ namespace Velneria.Jukebox.Tests
             StartWithCache().Wait();
         }
 
-        private async Task Queue(string fileName) => await OnMain(async () => await Music.AddToPlaylist(PlaylistItem.FromTrack(await Music.GetTrack(fileName), Playlists.Queue)));
-
         [Fact]
         public async Task TheQueueKeepsInsertionOrderWithPositionsAsItemsComeAndGo()
         {
-            await Queue("01 Delta.wav");
-            await Queue("01 Alpha.wav");
-            await Queue("02 Beta.wav");
+            await AddTo(Playlists.Queue, Library.Delta, Library.Alpha, Library.Beta);
             var queue = Locator.Queue;
             Assert.Equal(new[] { ("Delta", 1), ("Alpha", 2), ("Beta", 3) }, queue.QueueItems.Select(x => (x.Title, x.Position)));
 
@@ -35,7 +31,7 @@ namespace Velneria.Jukebox.Tests
         [Fact]
         public async Task ImportingAQueueFileShowsTheCountsAndClearingTakesAYes()
         {
-            await Queue("01 Alpha.wav");
+            await AddTo(Playlists.Queue, Library.Alpha);
             var file = Path.Combine(MusicFolder, "queue.m3u");
             File.WriteAllLines(file, new[] { "#EXTM3U", "Band A/Album One/01 Alpha.wav", "Band B/Blue/01 Delta.wav", "", "Band B/Blue/02 Epsilon.wav", "Band C/missing.wav" });
             Answer(file, "");

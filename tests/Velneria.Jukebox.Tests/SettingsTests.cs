@@ -54,7 +54,7 @@ namespace Velneria.Jukebox.Tests
         public async Task CacheInfoShowsTheCounts()
         {
             await StartWithCache();
-            await OnMain(async () => await OnMain(async () => await Music.AddToPlaylist(PlaylistItem.FromTrack(await Music.GetTrack("01 Alpha.wav"), Playlists.Favorites))));
+            await AddTo(Playlists.Favorites, Library.Alpha);
             Answer("");
 
             await OnMain(() => Locator.Settings.ShowCacheInfoCommand.Execute(null));

@@ -28,7 +28,7 @@ namespace Velneria.Jukebox.Tests
         {
             WriteLibrary();
             await StartWithCache();
-            await OnMain(async () => await OnMain(async () => await Music.AddToPlaylist(PlaylistItem.FromTrack(await Music.GetTrack("01 Alpha.wav"), Playlists.Queue))));
+            await AddTo(Playlists.Queue, Library.Alpha);
             // Every 30th start asks for a store review.
             Assert.DoesNotContain("Store: review requested", Output);
             new SettingsService().SetValue("ApplicationStartCounter", 29);
