@@ -49,6 +49,33 @@ namespace Velneria.Jukebox.Tests
             Assert.Equal(new[] { "Delta", "Epsilon" }, browser.Tracks.Select(x => x.Title));
         }
 
+        [Theory]
+        [InlineData(true, "Album One")]
+        [InlineData(false, "Blue")]
+        public async Task BeforeAnAlbumIsShownNextGoesToTheFirstAlbumAndPreviousToTheLast(bool next, string album)
+        {
+            var browser = Locator.Browser;
+
+            await OnMain(() => (next ? browser.GoToNextAlbumCommand : browser.GoToPreviousAlbumCommand).Execute(null));
+
+            await WaitUntil(() => browser.AlbumInfo?.Album == album);
+        }
+
+        [Fact]
+        public async Task NextAndPreviousAlbumKeepTheShownAlbumOnceTheCacheIsCleared()
+        {
+            var browser = Locator.Browser;
+            await OnMain(() => browser.LoadAlbum("Band B", "Blue"));
+            Answer("y");
+            await OnMain(() => Locator.Settings.ClearCacheCommand.Execute(null));
+            await WaitUntil(() => browser.Genres.Count == 1);
+
+            await OnMain(() => browser.GoToNextAlbumCommand.Execute(null));
+            await OnMain(() => browser.GoToPreviousAlbumCommand.Execute(null));
+
+            await OnMain(() => Assert.Equal("Blue", browser.AlbumInfo.Album));
+        }
+
         [Fact]
         public async Task AddingTheAlbumQueuesItsUnqueuedTracksAndATracksButtonsSetItsFlags()
         {

@@ -194,17 +194,17 @@ namespace Velneria.Jukebox.ViewModels
             GoToNextAlbumCommand = new RelayCommand(async () =>
             {
                 var albums = await _musicService.GetAlbums();
-                // FindIndex returns -1 when the current album is not in the list, so the next
-                // command then starts from index 0.
-                var albumIndex = albums.FindIndex(x => x.Album == AlbumInfo.Album && x.Artist == AlbumInfo.Artist);
+                // FindIndex returns -1 when no album is shown or the current album is not in the
+                // list, so the next command then starts from index 0.
+                var albumIndex = albums.FindIndex(x => AlbumInfo != null && x.Album == AlbumInfo.Album && x.Artist == AlbumInfo.Artist);
                 // Wraps round: from the last album the next one is the first. With 5 albums, index
-                // 4 goes to index 0.
+                // 4 goes to index 0. With no albums, as after a cache clear, the shown one stays.
                 if (albumIndex + 1 < albums.Count)
                 {
                     await LoadAlbum(albums[albumIndex + 1].Artist, albums[albumIndex + 1].Album);
 
                 }
-                else
+                else if (albums.Count > 0)
                 {
                     await LoadAlbum(albums[0].Artist, albums[0].Album);
                 }
@@ -213,15 +213,15 @@ namespace Velneria.Jukebox.ViewModels
             GoToPreviousAlbumCommand = new RelayCommand(async () =>
             {
                 var albums = await _musicService.GetAlbums();
-                var albumIndex = albums.FindIndex(x => x.Album == AlbumInfo.Album && x.Artist == AlbumInfo.Artist);
-                // Wraps the other way: from index 0, or from -1 when not found, it goes to the
-                // last album, index Count - 1.
+                var albumIndex = albums.FindIndex(x => AlbumInfo != null && x.Album == AlbumInfo.Album && x.Artist == AlbumInfo.Artist);
+                // Wraps the other way: from index 0, or from -1 when none is shown or found, it
+                // goes to the last album, index Count - 1; with no albums the shown one stays.
                 if (albumIndex > 0)
                 {
                     await LoadAlbum(albums[albumIndex - 1].Artist, albums[albumIndex - 1].Album);
 
                 }
-                else
+                else if (albums.Count > 0)
                 {
                     await LoadAlbum(albums[albums.Count - 1].Artist, albums[albums.Count - 1].Album);
                 }

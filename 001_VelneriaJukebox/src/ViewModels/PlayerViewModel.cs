@@ -495,7 +495,8 @@ namespace Velneria.Jukebox.ViewModels
                 // keeps the play icon.
                 PlayPauseIcon = _playerService.Player.PlaybackSessionPlaybackState == MediaPlaybackState.Playing ? Icons.Pause : Icons.Play;
 
-                await Task.Run(async () =>
+                // Runs on the main thread, since it sets the bound art, opacity and track info.
+                await Device.InvokeOnMainThreadAsync(async () =>
                 {
                     var albumArt = await _storageService.GetAlbumArt(playlistItem.FilePath);
 
@@ -595,12 +596,17 @@ namespace Velneria.Jukebox.ViewModels
 
         private async Task UpdateIsTrackFavorite()
         {
-            if (TrackInfo != null)
+            var trackInfo = TrackInfo;
+            if (trackInfo != null)
             {
-                var playlistItem = await _musicService.GetPlaylistItem(Models.Playlists.Favorites, TrackInfo.CurrentFilePath);
+                var playlistItem = await _musicService.GetPlaylistItem(Models.Playlists.Favorites, trackInfo.CurrentFilePath);
 
-                // Any favourites entry for the file path counts as favourite; none gives false.
-                IsTrackFavorite = playlistItem == null ? false : true;
+                // Any favourites entry for the file path counts as favourite; none gives false. A
+                // lookup that ends after the track has changed is dropped.
+                if (trackInfo == TrackInfo)
+                {
+                    IsTrackFavorite = playlistItem == null ? false : true;
+                }
             }
             else
             {
