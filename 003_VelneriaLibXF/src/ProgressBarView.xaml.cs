@@ -31,9 +31,17 @@ namespace Velneria.Lib.XF
             null,
             OnStatusPropertyChanged);
 
-        public double Progress { get; set; }
+        public double Progress
+        {
+            get => (double)GetValue(ProgressProperty);
+            set => SetValue(ProgressProperty, value);
+        }
 
-        public string Status { get; set; }
+        public string Status
+        {
+            get => (string)GetValue(StatusProperty);
+            set => SetValue(StatusProperty, value);
+        }
 
         public ProgressBarView()
         {

@@ -24,6 +24,7 @@ namespace Velneria.Lib.XF
         public void ResetValidation()
         {
             ValidationErrors.Clear();
+            RaisePropertyChanged(nameof(ValidationErrors));
             ErrorMessage = null;
         }
 
@@ -50,7 +51,8 @@ namespace Velneria.Lib.XF
                 }
             }
 
-            // The dictionary raises no change events itself, so bindings refresh only here.
+            // The dictionary raises no change events itself, so bindings refresh only here and in
+            // ResetValidation.
             RaisePropertyChanged(nameof(ValidationErrors));
 
             return isValid;

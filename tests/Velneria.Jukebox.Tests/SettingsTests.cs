@@ -3,6 +3,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using AndroidX.AppCompat.App;
 using Velneria.Jukebox.Models;
+using Velneria.Lib.XF;
 using Xamarin.Forms;
 using Xunit;
 
@@ -30,6 +31,8 @@ namespace Velneria.Jukebox.Tests
             await WaitUntil(() => !Locator.Settings.IsProgressBarVisible && Locator.Browser.Genres.Contains("Folk"));
             Assert.Equal(3, Output.Split("Alert: Cache updated").Length);
             Assert.Equal((1.0, "6 / 6"), (Locator.Settings.ProgressBarProgress, Locator.Settings.ProgressBarStatus));
+            var progressBarView = ((Grid)((ContentView)Locator.Main.Tabs[5].Content).Content).Children.OfType<ProgressBarView>().Single();
+            Assert.Equal((1.0, "6 / 6"), (progressBarView.Progress, progressBarView.Status));
             Assert.True(Locator.Player.IsPlayPauseButtonEnabled);
             Assert.Equal(6, await Music.GetTrackCount());
         }
