@@ -55,9 +55,13 @@ namespace Android.Content
 
         public Stream OpenInputStream(Net.Uri uri) => File.OpenRead(uri.Path);
 
+        /// <summary>
+        /// As a document provider does, "w" writes over the start of the document and only "wt"
+        /// truncates it first.
+        /// </summary>
         public OS.ParcelFileDescriptor OpenFileDescriptor(Net.Uri uri, string mode)
         {
-            var stream = mode.Contains("w") ? new FileStream(uri.Path, FileMode.Create, FileAccess.Write) : File.OpenRead(uri.Path);
+            var stream = mode.Contains("w") ? new FileStream(uri.Path, mode.Contains("t") ? FileMode.Create : FileMode.OpenOrCreate, FileAccess.Write) : File.OpenRead(uri.Path);
             return new OS.ParcelFileDescriptor(new Java.IO.FileDescriptor(stream));
         }
     }

@@ -60,6 +60,7 @@ namespace Velneria.Jukebox.Tests
             Assert.Contains("(jukebox-one-favorites.m3u)", Output);
             Assert.Equal(new[] { "Band A/Album One/01 Alpha.wav", "Band B/Blue/01 Delta.wav" }, File.ReadAllText(all).Split('\n').OrderBy(x => x));
 
+            File.WriteAllText(jazz, File.ReadAllText(all));
             await Export("Jazz", jazz);
             Assert.Contains("(jukebox-one-jazz-favorites.m3u)", Output);
             Assert.Equal("Band B/Blue/01 Delta.wav", File.ReadAllText(jazz));

@@ -41,7 +41,7 @@ namespace Velneria.Jukebox.Droid.Wrappers
         {
             await Task.Run(() =>
             {
-                using (var pfd = CrossCurrentActivity.Current.Activity.ContentResolver.OpenFileDescriptor(_uri, "w"))
+                using (var pfd = CrossCurrentActivity.Current.Activity.ContentResolver.OpenFileDescriptor(_uri, "wt"))
                 {
                     using (var fos = new Java.IO.FileOutputStream(pfd.FileDescriptor))
                     {
