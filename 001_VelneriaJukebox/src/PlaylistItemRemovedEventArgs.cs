@@ -10,6 +10,6 @@ namespace Velneria.Jukebox
     {
         public bool AllItemsRemoved { get; set; }
         public string PlaylistName { get; set; }
-        public PlaylistItem PlaylisteItem { get; set; }
+        public PlaylistItem PlaylistItem { get; set; }
     }
 }

@@ -33,8 +33,8 @@ namespace Velneria.Jukebox.Tests
             await _music.RemoveFromPlaylist(PlaylistItem.FromTrack(Library.Alpha, Playlists.Favorites));
             var removed = Assert.Single(_removed);
             Assert.Equal(Playlists.Favorites, removed.PlaylistName);
-            Assert.NotNull(removed.PlaylisteItem.Id);
-            Assert.Equal(Library.Alpha.FilePath, removed.PlaylisteItem.FilePath);
+            Assert.NotNull(removed.PlaylistItem.Id);
+            Assert.Equal(Library.Alpha.FilePath, removed.PlaylistItem.FilePath);
             Assert.Equal(0, await _music.GetPlaylistItemCount(Playlists.Favorites));
             Assert.Equal(1, await _music.GetPlaylistItemCount(Playlists.Queue));
 
@@ -52,7 +52,7 @@ namespace Velneria.Jukebox.Tests
 
             await _music.RemoveTopPlaylistItem();
 
-            Assert.Equal(Library.Gamma.FilePath, Assert.Single(_removed).PlaylisteItem.FilePath);
+            Assert.Equal(Library.Gamma.FilePath, Assert.Single(_removed).PlaylistItem.FilePath);
             Assert.Equal(Library.Delta.FilePath, (await _music.GetTopQueueItem()).FilePath);
         }
 

@@ -15,17 +15,17 @@ namespace Velneria.Jukebox.Services
     /// </summary>
     public class DatabaseService : IDatabaseService
     {
-        private string _databaseFilename;
+        private string _connectionString;
         public DatabaseService()
         {
             var databaseFilePath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "Jukebox.sqlite");
-            _databaseFilename = $"Data Source={databaseFilePath}";
+            _connectionString = $"Data Source={databaseFilePath}";
             // The schema is built only when the database file is missing. Opening the connection
             // creates an empty file, so later runs skip this block even if the script failed
             // partway.
             if (!File.Exists(databaseFilePath))
             {
-                using (var db = new SqliteConnection(_databaseFilename))
+                using (var db = new SqliteConnection(_connectionString))
                 {
                     // The script runs in one transaction so the tables, the full-text table, its
                     // triggers and the indexes are created together. The triggers keep TrackSearch
@@ -109,7 +109,7 @@ COMMIT;");
             // "DateInserted" order and GetTopPlaylistItem, and items added in one batch can share
             // the same value.
             playlistItems.ForEach(x => { x.Inserted = DateTime.Now; });
-            using (var db = new SqliteConnection(_databaseFilename))
+            using (var db = new SqliteConnection(_connectionString))
             {
                 db.Open();
                 var transaction = db.BeginTransaction();
@@ -125,7 +125,7 @@ VALUES (@PlaylistName, @Inserted, @FilePath, @Genre, @Artist, @Album, @Title, @D
 
         public async Task RemovePlaylistItem(PlaylistItem playlistItem)
         {
-            using (var db = new SqliteConnection(_databaseFilename))
+            using (var db = new SqliteConnection(_connectionString))
             {
                 await db.ExecuteAsync(@"DELETE FROM PlaylistItems WHERE Id = @Id", playlistItem);
             }
@@ -133,7 +133,7 @@ VALUES (@PlaylistName, @Inserted, @FilePath, @Genre, @Artist, @Album, @Title, @D
 
         public async Task<List<PlaylistItem>> GetPlaylistItems(string playlistName, string playlistOrder)
         {
-            using (var db = new SqliteConnection(_databaseFilename))
+            using (var db = new SqliteConnection(_connectionString))
             {
                 string orderBy = string.Empty;
                 // Only these fixed strings are ever added to the SQL. Any other value, including
@@ -159,7 +159,7 @@ VALUES (@PlaylistName, @Inserted, @FilePath, @Genre, @Artist, @Album, @Title, @D
 
         public async Task<PlaylistItem> GetPlaylistItem(string playlistName, string filePath)
         {
-            using (var db = new SqliteConnection(_databaseFilename))
+            using (var db = new SqliteConnection(_connectionString))
             {
                 var playlistItems = await db.QueryAsync<PlaylistItem>("SELECT * FROM PlaylistItems WHERE PlaylistName = @PlaylistName AND FilePath = @FilePath",
                     new { PlaylistName = playlistName, FilePath = filePath });
@@ -169,7 +169,7 @@ VALUES (@PlaylistName, @Inserted, @FilePath, @Genre, @Artist, @Album, @Title, @D
 
         public async Task<PlaylistItem> GetPlaylistItem(string playlistName, int index)
         {
-            using (var db = new SqliteConnection(_databaseFilename))
+            using (var db = new SqliteConnection(_connectionString))
             {
                 var playlistItems = await db.QueryAsync<PlaylistItem>("SELECT * FROM PlaylistItems WHERE PlaylistName = @PlaylistName LIMIT 1 OFFSET @Index",
                     new { PlaylistName = playlistName, Index = index });
@@ -179,7 +179,7 @@ VALUES (@PlaylistName, @Inserted, @FilePath, @Genre, @Artist, @Album, @Title, @D
 
         public async Task<int> GetPlaylistItemCount(string playlistName)
         {
-            using (var db = new SqliteConnection(_databaseFilename))
+            using (var db = new SqliteConnection(_connectionString))
             {
                 // Count(*) always returns one row, so an unknown playlist gives 0 rather than
                 // null.
@@ -190,7 +190,7 @@ VALUES (@PlaylistName, @Inserted, @FilePath, @Genre, @Artist, @Album, @Title, @D
 
         public async Task<PlaylistItem> GetTopPlaylistItem(string playlistName)
         {
-            using (var db = new SqliteConnection(_databaseFilename))
+            using (var db = new SqliteConnection(_connectionString))
             {
                 // This returns the item added earliest; null when the playlist is empty.
                 var playlistItems = await db.QueryAsync<PlaylistItem>("SELECT * FROM PlaylistItems WHERE PlaylistName = @PlaylistName ORDER BY Inserted ASC LIMIT 1",
@@ -201,7 +201,7 @@ VALUES (@PlaylistName, @Inserted, @FilePath, @Genre, @Artist, @Album, @Title, @D
 
         public async Task ClearPlaylistItems(string playlistName)
         {
-            using (var db = new SqliteConnection(_databaseFilename))
+            using (var db = new SqliteConnection(_connectionString))
             {
                 await db.ExecuteAsync("DELETE FROM PlaylistItems WHERE PlaylistName = @PlaylistName", new { PlaylistName = playlistName });
                 // VACUUM gives the file space freed by the delete back to the disk. SQLite refuses
@@ -212,17 +212,17 @@ VALUES (@PlaylistName, @Inserted, @FilePath, @Genre, @Artist, @Album, @Title, @D
 
         public async Task<List<string>> GetGenres()
         {
-            using (var db = new SqliteConnection(_databaseFilename))
+            using (var db = new SqliteConnection(_connectionString))
             {
                 // Null genres are left out, so tracks with no genre tag never show up as a group.
-                var artists = await db.QueryAsync<string>("SELECT DISTINCT Genre FROM Tracks WHERE Genre IS NOT NULL");
-                return artists.ToList();
+                var genres = await db.QueryAsync<string>("SELECT DISTINCT Genre FROM Tracks WHERE Genre IS NOT NULL");
+                return genres.ToList();
             }
         }
 
         public async Task<List<string>> GetArtists(string genre)
         {
-            using (var db = new SqliteConnection(_databaseFilename))
+            using (var db = new SqliteConnection(_connectionString))
             {
                 // A null or empty genre means no filter. Every artist is listed.
                 if (string.IsNullOrEmpty(genre))
@@ -240,7 +240,7 @@ VALUES (@PlaylistName, @Inserted, @FilePath, @Genre, @Artist, @Album, @Title, @D
 
         public async Task<List<ArtistAlbumYear>> GetAlbums(string artist)
         {
-            using (var db = new SqliteConnection(_databaseFilename))
+            using (var db = new SqliteConnection(_connectionString))
             {
                 // A null or empty artist lists the albums of all artists.
                 if (string.IsNullOrEmpty(artist))
@@ -260,7 +260,7 @@ VALUES (@PlaylistName, @Inserted, @FilePath, @Genre, @Artist, @Album, @Title, @D
 
         public async Task<Track> GetTrack(string partialFilePath)
         {
-            using (var db = new SqliteConnection(_databaseFilename))
+            using (var db = new SqliteConnection(_connectionString))
             {
                 // The leading "%" turns the argument into a suffix match. A file name or tail of a
                 // path finds the stored full path, and the first match wins when several paths end
@@ -272,49 +272,49 @@ VALUES (@PlaylistName, @Inserted, @FilePath, @Genre, @Artist, @Album, @Title, @D
 
         public async Task<List<Track>> GetTracks(string artist, string album)
         {
-            using (var db = new SqliteConnection(_databaseFilename))
+            using (var db = new SqliteConnection(_connectionString))
             {
-                var playlistItems = await db.QueryAsync<Track>("SELECT * FROM Tracks WHERE Artist = @Artist AND Album = @Album",
+                var tracks = await db.QueryAsync<Track>("SELECT * FROM Tracks WHERE Artist = @Artist AND Album = @Album",
                     new { Artist = artist, Album = album });
-                return playlistItems.ToList();
+                return tracks.ToList();
             }
         }
 
         public async Task<List<Track>> GetTracks(string genre, string artist, string album)
         {
-            using (var db = new SqliteConnection(_databaseFilename))
+            using (var db = new SqliteConnection(_connectionString))
             {
                 // Genre takes precedence. When a genre is given, artist and album are ignored. An
                 // album with no artist falls through to the full track list.
                 if (!string.IsNullOrEmpty(genre))
                 {
-                    var playlistItems = await db.QueryAsync<Track>("SELECT * FROM Tracks WHERE Genre = @Genre",
+                    var tracks = await db.QueryAsync<Track>("SELECT * FROM Tracks WHERE Genre = @Genre",
                         new { Genre = genre });
-                    return playlistItems.ToList();
+                    return tracks.ToList();
                 }
                 else if (!string.IsNullOrEmpty(artist) && string.IsNullOrEmpty(album))
                 {
-                    var playlistItems = await db.QueryAsync<Track>("SELECT * FROM Tracks WHERE Artist = @Artist",
+                    var tracks = await db.QueryAsync<Track>("SELECT * FROM Tracks WHERE Artist = @Artist",
                         new { Artist = artist });
-                    return playlistItems.ToList();
+                    return tracks.ToList();
                 }
                 else if (!string.IsNullOrEmpty(artist) && !string.IsNullOrEmpty(album))
                 {
-                    var playlistItems = await db.QueryAsync<Track>("SELECT * FROM Tracks WHERE Artist = @Artist AND Album = @Album",
+                    var tracks = await db.QueryAsync<Track>("SELECT * FROM Tracks WHERE Artist = @Artist AND Album = @Album",
                         new { Artist = artist, Album = album });
-                    return playlistItems.ToList();
+                    return tracks.ToList();
                 }
                 else
                 {
-                    var playlistItems = await db.QueryAsync<Track>("SELECT * FROM Tracks");
-                    return playlistItems.ToList();
+                    var tracks = await db.QueryAsync<Track>("SELECT * FROM Tracks");
+                    return tracks.ToList();
                 }
             }
         }
 
         public async Task<int> GetTrackCount()
         {
-            using (var db = new SqliteConnection(_databaseFilename))
+            using (var db = new SqliteConnection(_connectionString))
             {
                 var trackCount = await db.ExecuteScalarAsync<int>("SELECT Count(*) FROM Tracks");
                 return trackCount;
@@ -323,7 +323,7 @@ VALUES (@PlaylistName, @Inserted, @FilePath, @Genre, @Artist, @Album, @Title, @D
 
         public async Task<int> GetAlbumCount()
         {
-            using (var db = new SqliteConnection(_databaseFilename))
+            using (var db = new SqliteConnection(_connectionString))
             {
                 // An album is a distinct (Album, Artist) pair. Two artists with an album titled
                 // "Greatest Hits" count as two.
@@ -355,7 +355,7 @@ VALUES (@PlaylistName, @Inserted, @FilePath, @Genre, @Artist, @Album, @Title, @D
         /// </summary>
         private async Task<List<PlaylistTrack>> GetPlaylistTracks(string artist, string album, string playlistName, string genre, string searchText, int? limit)
         {
-            using (var db = new SqliteConnection(_databaseFilename))
+            using (var db = new SqliteConnection(_connectionString))
             {
                 IEnumerable<PlaylistTrack> dbtracks = null;
                 if (!string.IsNullOrEmpty(artist) && !string.IsNullOrEmpty(album))
@@ -427,7 +427,7 @@ LIMIT @Limit", new { SearchText = $"{ searchText }*", Limit = limit.Value });
 
         public async Task AddTracks(List<Track> tracks)
         {
-            using (var db = new SqliteConnection(_databaseFilename))
+            using (var db = new SqliteConnection(_connectionString))
             {
                 db.Open();
                 var transaction = db.BeginTransaction();
@@ -440,7 +440,7 @@ VALUES (@Genre, @Artist, @Album, @Year, @TrackNumber, @Title, @Duration, @FilePa
 
         public async Task ClearTracks()
         {
-            using (var db = new SqliteConnection(_databaseFilename))
+            using (var db = new SqliteConnection(_connectionString))
             {
                 // The delete trigger removes each matching TrackSearch row, so the full-text table
                 // is emptied along with Tracks.

@@ -52,7 +52,7 @@ namespace Velneria.Jukebox.Services
 
         Task<PlaylistItem> GetTopPlaylistItem(string playlistName);
 
-        Task<Track> GetTrack(string filePath);
+        Task<Track> GetTrack(string partialFilePath);
 
         Task<int> GetTrackCount();
 

@@ -53,7 +53,7 @@ namespace Velneria.Jukebox.Services
         Task<int> GetAlbumCount();
 
         /// <summary>
-        /// Takes a partial file path, whereas IDatabaseService.GetTrack takes a filePath.
+        /// Takes a partial file path: the end of the track's file path.
         /// </summary>
         Task<Track> GetTrack(string partialFilePath);
 

@@ -149,7 +149,7 @@ namespace Velneria.Jukebox.Services
             if (storedPlaylistItem != null)
             {
                 await _databaseService.RemovePlaylistItem(storedPlaylistItem);
-                PlaylistItemRemoved?.Invoke(this, new PlaylistItemRemovedEventArgs { PlaylistName = storedPlaylistItem.PlaylistName, PlaylisteItem = storedPlaylistItem });
+                PlaylistItemRemoved?.Invoke(this, new PlaylistItemRemovedEventArgs { PlaylistName = storedPlaylistItem.PlaylistName, PlaylistItem = storedPlaylistItem });
             }
         }
         #endregion

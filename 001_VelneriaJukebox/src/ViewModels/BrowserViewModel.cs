@@ -276,15 +276,15 @@ namespace Velneria.Jukebox.ViewModels
             }
             else
             {
-                // PlaylisteItem is only read when AllItemsRemoved is false.
-                var track = Tracks.FirstOrDefault(x => x.FilePath == args.PlaylisteItem.FilePath);
+                // PlaylistItem is only read when AllItemsRemoved is false.
+                var track = Tracks.FirstOrDefault(x => x.FilePath == args.PlaylistItem.FilePath);
                 if (track != null)
                 {
-                    if (args.PlaylisteItem.PlaylistName == "Favorites")
+                    if (args.PlaylistItem.PlaylistName == "Favorites")
                     {
                         track.IsTrackFavorite = false;
                     }
-                    else if (args.PlaylisteItem.PlaylistName == "Queue")
+                    else if (args.PlaylistItem.PlaylistName == "Queue")
                     {
                         track.IsTrackNotInQueue = true;
                     }

@@ -193,10 +193,10 @@ namespace Velneria.Jukebox.ViewModels
             }
             else
             {
-                if (args.PlaylisteItem.PlaylistName == "Favorites")
+                if (args.PlaylistItem.PlaylistName == "Favorites")
                 {
                     // Every track with that file path is removed.
-                    Tracks.Remove(x => x.FilePath == args.PlaylisteItem.FilePath);
+                    Tracks.Remove(x => x.FilePath == args.PlaylistItem.FilePath);
                 }
             }
         }

@@ -137,13 +137,13 @@ namespace Velneria.Jukebox.ViewModels
             }
         }
 
-        private bool _iGoToAlbumButtonEnabled;
+        private bool _isGoToAlbumButtonEnabled;
         public bool IsGoToAlbumButtonEnabled
         {
-            get => _iGoToAlbumButtonEnabled;
+            get => _isGoToAlbumButtonEnabled;
             set
             {
-                _iGoToAlbumButtonEnabled = value;
+                _isGoToAlbumButtonEnabled = value;
                 RaisePropertyChanged(nameof(IsGoToAlbumButtonEnabled));
             }
         }
@@ -398,9 +398,9 @@ namespace Velneria.Jukebox.ViewModels
             {
                 // For a single removal only an entry with the shown track's file path clears the
                 // flag.
-                if (args.PlaylisteItem.PlaylistName == Models.Playlists.Favorites)
+                if (args.PlaylistItem.PlaylistName == Models.Playlists.Favorites)
                 {
-                    if (TrackInfo != null && TrackInfo.CurrentFilePath == args.PlaylisteItem.FilePath)
+                    if (TrackInfo != null && TrackInfo.CurrentFilePath == args.PlaylistItem.FilePath)
                     {
                         IsTrackFavorite = false;
                     }

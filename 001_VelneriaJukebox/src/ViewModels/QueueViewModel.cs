@@ -157,11 +157,11 @@ namespace Velneria.Jukebox.ViewModels
             }
             else
             {
-                if (args.PlaylisteItem.PlaylistName == Models.Playlists.Queue)
+                if (args.PlaylistItem.PlaylistName == Models.Playlists.Queue)
                 {
                     // Removal is matched by file path, so every queue entry with that path is
                     // removed.
-                    QueueItems.Remove(x => x.FilePath == args.PlaylisteItem.FilePath);
+                    QueueItems.Remove(x => x.FilePath == args.PlaylistItem.FilePath);
                 }
             }
 

@@ -150,12 +150,12 @@ namespace Velneria.Jukebox.ViewModels
             {
                 // The single-item path reads the playlist name from the item itself, not from the
                 // event's PlaylistName.
-                var foundTrack = Tracks.FirstOrDefault(x => x.FilePath == args.PlaylisteItem.FilePath);
+                var foundTrack = Tracks.FirstOrDefault(x => x.FilePath == args.PlaylistItem.FilePath);
                 if (foundTrack != null)
                 {
-                    if (args.PlaylisteItem.PlaylistName == "Favorites")
+                    if (args.PlaylistItem.PlaylistName == "Favorites")
                         foundTrack.IsTrackFavorite = false;
-                    else if (args.PlaylisteItem.PlaylistName == "Queue")
+                    else if (args.PlaylistItem.PlaylistName == "Queue")
                         foundTrack.IsTrackNotInQueue = true;
                 }
             }
