@@ -71,10 +71,7 @@ namespace Android.Database
 {
     public interface ICursor : System.IDisposable
     {
-        int ColumnCount { get; }
-        int Count { get; }
         bool MoveToFirst();
-        string[] GetColumnNames();
         int GetColumnIndex(string columnName);
         string GetString(int columnIndex);
         void Close();
@@ -88,9 +85,6 @@ namespace Android.Database
 
         public MatrixCursor(string[] columnNames) => _columnNames = columnNames;
 
-        public int ColumnCount => _columnNames.Length;
-        public int Count => _rows.Count;
-
         public void AddRow(string[] row) => _rows.Add(row);
 
         public bool MoveToFirst()
@@ -99,7 +93,6 @@ namespace Android.Database
             return _rows.Count > 0;
         }
 
-        public string[] GetColumnNames() => _columnNames;
         public int GetColumnIndex(string columnName) => System.Array.IndexOf(_columnNames, columnName);
         public string GetString(int columnIndex) => _rows[_position][columnIndex];
         public void Close() => _rows.Clear();

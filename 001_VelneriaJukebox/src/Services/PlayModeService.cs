@@ -57,7 +57,6 @@ namespace Velneria.Jukebox.Services
         public async Task<PlaylistItem> GetNextPlaylistItem(int playlistItemCount, PlayMode playMode)
         {
             PlaylistItem item = null;
-            var currentPlayMode = playMode;
 
             // An empty queue has no top item to take genre, artist or album from, so shuffling all
             // songs is the only mode that can run.
@@ -150,12 +149,6 @@ namespace Velneria.Jukebox.Services
             _settingsService.SetValue("PlayModeLastAlbum", _lastAlbum);
             _settingsService.SetValue("PlayModeCurrentTrackIndex", _currentTrackIndex);
 
-            // Restores only the local parameter; the caller's value was never changed.
-            if (playlistItemCount == 0)
-            {
-                playMode = currentPlayMode;
-            }
-
             return item;
         }
 
@@ -174,7 +167,7 @@ namespace Velneria.Jukebox.Services
             {
                 var tracks = await _musicService.GetTracks(albums[currentAlbumIndex].Artist, albums[currentAlbumIndex].Album);
                 // A file path not found gives -1, so the first track of the album is chosen.
-                var currentTrackIndex = tracks.ToList().FindIndex(x => x.FilePath == topQueueItem.FilePath);
+                var currentTrackIndex = tracks.FindIndex(x => x.FilePath == topQueueItem.FilePath);
                 if (currentTrackIndex + 1 < tracks.Count)
                 {
                     item = PlaylistItem.FromTrack(tracks[currentTrackIndex + 1], "Queue");

@@ -133,7 +133,7 @@ namespace Velneria.Jukebox.ViewModels
                         string exportGenre = vm.SelectedGenre == Resources.TextAll ? null : vm.SelectedGenre;
                         // The genre, lower-cased, is put into the file name only when one genre is
                         // chosen.
-                        string exportFileName = $"jukebox-one" + (vm.SelectedGenre == Resources.TextAll ? "" : $"-{vm.SelectedGenre.ToLower()}") + "-favorites";
+                        string exportFileName = "jukebox-one" + (vm.SelectedGenre == Resources.TextAll ? "" : $"-{vm.SelectedGenre.ToLower()}") + "-favorites";
                         _storageService.ExportPlaylist(exportFileName, async fileWrapper =>
                         {
                             IsProgressBarVisible = true;

@@ -149,8 +149,8 @@ namespace Velneria.Jukebox.ViewModels
         {
             // Only a PlaylistTrack carries playlist membership. A plain Track, or one with null
             // PlaylistNames, counts as neither queued nor favourite.
-            var isTrackMarkedInQueue = (track as PlaylistTrack)?.PlaylistNames?.Contains("Queue".ToString())== true;
-            var isTrackInFavorites = (track as PlaylistTrack)?.PlaylistNames?.Contains("Favorites".ToString()) == true;
+            var isTrackMarkedInQueue = (track as PlaylistTrack)?.PlaylistNames?.Contains("Queue") == true;
+            var isTrackInFavorites = (track as PlaylistTrack)?.PlaylistNames?.Contains("Favorites") == true;
             return new TrackViewModel(musicService)
             {
                 Genre = track.Genre,

@@ -67,11 +67,6 @@ namespace Velneria.Jukebox.Droid.Wrappers
                     // An empty cursor keeps uri.Path.
                     if (cursor.MoveToFirst())
                     {
-                        int columnCount = cursor.ColumnCount;
-                        int rowCount = cursor.Count;
-
-                        string[] c = cursor.GetColumnNames();
-
                         // Only some providers expose a "filePath" column. Otherwise the path stays
                         // uri.Path, which may not be a filesystem path.
                         int columnIndex = cursor.GetColumnIndex("filePath");
